@@ -1,0 +1,65 @@
+// Replacement for the Sentry.Serilog package: a Serilog sink that hands events and breadcrumbs on to the Sentry SDK.
+using System;
+using Sentry.Serilog;
+using Serilog.Configuration;
+using Serilog.Core;
+using Serilog.Events;
+
+namespace Sentry.Serilog
+{
+    public class SentrySerilogOptions : SentryOptions
+    {
+        public LogEventLevel MinimumBreadcrumbLevel { get; set; }
+        public LogEventLevel MinimumEventLevel { get; set; }
+    }
+
+    public sealed class SentrySink : ILogEventSink, IDisposable
+    {
+        private readonly SentrySerilogOptions _options;
+        private readonly IDisposable _sdk;
+
+        public SentrySink(SentrySerilogOptions options)
+        {
+            _options = options;
+            _sdk = SentrySdk.Init(options);
+        }
+
+        public void Emit(LogEvent logEvent)
+        {
+            var message = logEvent.RenderMessage();
+            var level = (int)logEvent.Level;
+            if (logEvent.Level >= _options.MinimumEventLevel)
+            {
+                SentrySdk.CaptureEvent(new SentryEvent(logEvent.Exception)
+                {
+                    Message = message,
+                    Level = (SentryLevel)Math.Max(0, level - 1)
+                });
+            }
+            if (logEvent.Level >= _options.MinimumBreadcrumbLevel)
+            {
+                SentrySdk.AddBreadcrumb(message, level: (BreadcrumbLevel)Math.Max(-1, level - 2));
+            }
+        }
+
+        public void Dispose()
+        {
+            _sdk.Dispose();
+        }
+    }
+}
+
+namespace Serilog
+{
+    public static class SentrySinkExtensions
+    {
+        public static LoggerConfiguration Sentry(
+            this LoggerSinkConfiguration loggerConfiguration,
+            Action<SentrySerilogOptions> configure)
+        {
+            var options = new SentrySerilogOptions();
+            configure(options);
+            return loggerConfiguration.Sink(new SentrySink(options));
+        }
+    }
+}
